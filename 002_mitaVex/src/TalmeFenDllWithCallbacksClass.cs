@@ -43,6 +43,7 @@ public class TalmeFenDllWithCallbacksClass
 
     public retObj CallTalmeFenFunktionen(String Kommandozeile)
     {
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         Ausgabe.InitFuerDLL();
         int erg = Program.dispatch(Tools.SplitArgs(Kommandozeile));
         return new retObj(erg, Ausgabe.GetStdOut(), Ausgabe.GetStdErr());

@@ -23,6 +23,7 @@ public class TalmeFenDll : _Visible_Methods
 
     public retObj CallTalmeFenFunktionen(String Kommandozeile)
     {
+        System.Text.Encoding.RegisterProvider(System.Text.CodePagesEncodingProvider.Instance);
         Ausgabe.InitFuerDLL();
         int erg = Program.dispatch(Tools.SplitArgs(Kommandozeile));
         return new retObj(erg, Ausgabe.GetStdOut(), Ausgabe.GetStdErr());

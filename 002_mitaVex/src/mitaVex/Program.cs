@@ -96,6 +96,7 @@ namespace mitaVex
 
         static void init()
         {
+            Encoding.RegisterProvider(CodePagesEncodingProvider.Instance);
             Console.OutputEncoding = Encoding.GetEncoding(1252);
         }
     }

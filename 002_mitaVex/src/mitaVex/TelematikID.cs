@@ -2,7 +2,6 @@ using Org.BouncyCastle.Asn1;
 using Org.BouncyCastle.Asn1.Utilities;
 using System;
 using System.IO;
-using Org.BouncyCastle.Asn1.X509;
 using System.Security.Cryptography.X509Certificates;
 
 namespace mitaVex
