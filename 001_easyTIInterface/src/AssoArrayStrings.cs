@@ -4,8 +4,6 @@
  * key. ReadFromFile parses the layout that WriteToFile produces and passes each pair through Put,
  * so a later duplicate key replaces an earlier one.
  */
-using nsArrTools;
-using nsPszTools;
 using System;
 using System.Collections.Generic;
 using System.IO;

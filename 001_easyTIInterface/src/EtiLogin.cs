@@ -3,8 +3,6 @@
  * access token followed by a newline on standard output, and returns 0.
  */
 using System;
-using nsPszTools;
-using static easyTIInterface.All;
 using Org.OpenAPITools.Api;
 using Org.OpenAPITools.Model;
 using mitaVex;
