@@ -8,8 +8,8 @@ namespace mitaVex
     {
         static int Main(string[] args)
         {
-            Ausgabe.InitFuerExe();
             init();
+            Ausgabe.InitFuerExe();
             return dispatch(args);
         }
 
