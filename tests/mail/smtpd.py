@@ -10,7 +10,7 @@ port, maildir, user, password = sys.argv[1:5]
 
 def authenticator(server, session, envelope, mechanism, data):
     ok = isinstance(data, LoginPassword) and data.login.decode() == user and data.password.decode() == password
-    return AuthResult(success=ok)
+    return AuthResult(success=ok, handled=False)
 
 Controller(Mailbox(maildir), hostname="127.0.0.1", port=int(port), authenticator=authenticator,
            auth_require_tls=False).start()

@@ -7,6 +7,7 @@ dir=$1 smtp=$2 pop3=$3 user=$4 pass=$5
 here=$(cd "$(dirname "$0")" && pwd)
 id talmefenpost >/dev/null 2>&1 || useradd --system --no-create-home --shell /usr/sbin/nologin talmefenpost
 mkdir -p "$dir/Maildir/cur" "$dir/Maildir/new" "$dir/Maildir/tmp" "$dir/run"
+cp "$here/smtpd.py" "$dir/"
 chown -R talmefenpost: "$dir/Maildir"
 echo "$user:{PLAIN}$pass" > "$dir/passwd"
 cat > "$dir/dovecot.conf" <<CONF
@@ -18,6 +19,7 @@ log_path = $dir/dovecot.log
 ssl = no
 disable_plaintext_auth = no
 auth_mechanisms = plain login
+auth_failure_delay = 0
 first_valid_uid = 1
 mail_location = maildir:$dir/Maildir
 pop3_uidl_format = %08Xu%08Xv
@@ -42,5 +44,5 @@ service pop3-login {
 }
 CONF
 /usr/sbin/dovecot -c "$dir/dovecot.conf"
-setpriv --reuid=talmefenpost --regid=talmefenpost --clear-groups /usr/bin/python3 "$here/smtpd.py" "$smtp" "$dir/Maildir" "$user" "$pass" > "$dir/smtpd.log" 2>&1 &
+setpriv --reuid=talmefenpost --regid=talmefenpost --clear-groups /usr/bin/python3 "$dir/smtpd.py" "$smtp" "$dir/Maildir" "$user" "$pass" > "$dir/smtpd.log" 2>&1 &
 echo "$! $(cat "$dir/run/master.pid")" > "$dir/pids"
