@@ -240,42 +240,32 @@ namespace EasyTIServer
             app.MapGet(Routen.DokumentPdf, inhalt);
             app.MapGet(Routen.DokumentHtml, inhalt);
 
-            app.MapGet(Routen.Leistungserbringer, () => Antwort(leistungserbringer));
-            app.MapPost(Routen.Leistungserbringer, async (HttpRequest r) =>
-            {
-                var l = await Lies<Practitioner>(r);
-                l.Uuid = Guid.NewGuid().ToString();
-                leistungserbringer.Add(l);
-                return Antwort(l);
-            });
-            app.MapPut(Routen.EinLeistungserbringer, async (string uuid, HttpRequest r) =>
-            {
-                var l = await Lies<Practitioner>(r);
-                int i = leistungserbringer.FindIndex(v => v.Uuid == uuid);
-                if (i < 0)
-                    return Fehler(404, "Leistungserbringer nicht gefunden: " + uuid);
-                l.Uuid = uuid;
-                leistungserbringer[i] = l;
-                return Antwort(l);
-            });
+            Verzeichnis(app, Routen.Leistungserbringer, Routen.EinLeistungserbringer, leistungserbringer, l => l.Uuid, (l, u) => l.Uuid = u);
+            Verzeichnis(app, Routen.Organisationen, Routen.Organisation, organisationen, o => o.Uuid, (o, u) => o.Uuid = u);
+        }
 
-            app.MapGet(Routen.Organisationen, () => Antwort(organisationen));
-            app.MapPost(Routen.Organisationen, async (HttpRequest r) =>
+        /// <summary>
+        /// Eine Liste mit GET (alle), POST (neu, mit neuer uuid) und PUT (ersetzen, per uuid).
+        /// </summary>
+        void Verzeichnis<T>(WebApplication app, string alle, string eine, List<T> liste, Func<T, string> gibUuid, Action<T, string> setzeUuid)
+        {
+            app.MapGet(alle, () => Antwort(liste));
+            app.MapPost(alle, async (HttpRequest r) =>
             {
-                var o = await Lies<Organization>(r);
-                o.Uuid = Guid.NewGuid().ToString();
-                organisationen.Add(o);
-                return Antwort(o);
+                var e = await Lies<T>(r);
+                setzeUuid(e, Guid.NewGuid().ToString());
+                liste.Add(e);
+                return Antwort(e);
             });
-            app.MapPut(Routen.Organisation, async (string uuid, HttpRequest r) =>
+            app.MapPut(eine, async (string uuid, HttpRequest r) =>
             {
-                var o = await Lies<Organization>(r);
-                int i = organisationen.FindIndex(v => v.Uuid == uuid);
+                var e = await Lies<T>(r);
+                int i = liste.FindIndex(v => gibUuid(v) == uuid);
                 if (i < 0)
-                    return Fehler(404, "Organisation nicht gefunden: " + uuid);
-                o.Uuid = uuid;
-                organisationen[i] = o;
-                return Antwort(o);
+                    return Fehler(404, "Nicht gefunden: " + uuid);
+                setzeUuid(e, uuid);
+                liste[i] = e;
+                return Antwort(e);
             });
         }
 
