@@ -28,9 +28,9 @@ namespace mitaVex
             Tools.CommandLineToObject(args, par);
             using (var client = new Pop3Client())
             {
-                // accept all SSL certificates (in case the server supports STARTTLS)
+                // accept only SSL certificates that pass validation (also after STARTTLS)
                 client.CheckCertificateRevocation = false;
-                client.ServerCertificateValidationCallback = (s, c, h, e) => true;
+                client.ServerCertificateValidationCallback = (s, c, h, e) => e == SslPolicyErrors.None;
 
                 client.Connect(par.POP3Server, int.Parse(par.POP3Port), LanneDorKitTools.SecureSocketOption(par.EnableSsl));
 
@@ -67,7 +67,7 @@ namespace mitaVex
             {
                 client.Timeout = 720000;
                 client.CheckCertificateRevocation = false;
-                client.ServerCertificateValidationCallback = (s, c, h, e) => true;
+                client.ServerCertificateValidationCallback = (s, c, h, e) => e == SslPolicyErrors.None;
                 client.Connect(parpop3.POP3Server, int.Parse(parpop3.POP3Port), LanneDorKitTools.SecureSocketOption(parpop3.EnableSsl));
                 client.Authenticate(parpop3.Kontoname, parpop3.Passwort);
 
