@@ -86,9 +86,10 @@ namespace Praxis.Tests
             File.WriteAllText(Path.Combine(ordner, "b.txt"), "Anhang B");
             var r = SmtpMail("-Body", "Text €", "-Attachments", "a.txt|b.txt", "-ContentDescriptions", "Befund|Rechnung",
                 "-XHeaderName", "X-KIM-Dienstkennung|X-Praxis", "-XHeaderWert", "eAU;V1|7", "-XHeaderName2", "X-Zwei", "-XHeaderWert2", "2",
-                "-EmailFilename", "kopie.eml", "-DSN", "1");
+                "-EmailFilename", "kopie.eml", "-DSN", "1", "-BCC", "blind@example.org");
             Assert.Equal(0, r.Rc);
             var m = Zugestellt();
+            Assert.Equal("kasse@example.org, blind@example.org", m.Headers["X-RcptTo"]);
             Assert.Equal("Betreff äöü", m.Subject);
             Assert.Equal("Text €", m.TextBody);
             Assert.Equal(new[] { "eAU;V1", "7", "2" }, new[] { m.Headers["X-KIM-Dienstkennung"], m.Headers["X-Praxis"], m.Headers["X-Zwei"] });

@@ -77,6 +77,7 @@ namespace mitaVex
                 var message = new MimeMessage();
                 message.From.Add(new MailboxAddress("", p.EmailFrom));
                 message.To.Add(new MailboxAddress("", p.EmailTo));
+                if (p.BCC != "") { message.Bcc.Add(new MailboxAddress("", p.BCC)); }
 
                 message.Subject = p.Subject;
 
