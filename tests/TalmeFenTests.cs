@@ -190,8 +190,11 @@ namespace Praxis.Tests
             string mail = SchreibeMail("mit Leerzeichen.eml");
             var dll = new TalmeFenDll();
             var dll2 = new TalmeFenDllWithCallbacksClass();
+            int ereignisse = 0;
+            dll2.TestEvent01 += () => ereignisse++;
             Assert.Equal("Hello Welt", dll.WolfHello("Welt"));
             Assert.Equal("Hello nach TriggerEvent Welt", dll2.WolfHello("Welt"));
+            Assert.Equal(1, ereignisse);
             foreach (var t in new[] { dll.TesteObjektZurueck(), dll2.TesteObjektZurueck() })
                 Assert.Equal((12, "wout", "werr"), (t.ErrNr, t.stdout, t.stderr));
             foreach (var rufe in new Func<string, retObj>[] { dll.CallTalmeFenFunktionen, dll2.CallTalmeFenFunktionen })

@@ -21,7 +21,7 @@ public class TalmeFenDllWithCallbacksClass
     /// <summary>
     /// custom event declaration based on custom delegate (callback)
     /// </summary>
-    private event TestEvent01_Delegate TestEvent01;
+    public event TestEvent01_Delegate TestEvent01;
 
     public void TriggerEvent()
     {
