@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -171,6 +172,29 @@ namespace Praxis.Tests
             Assert.Equal("POST text/plain 7 Daten", gesendet);
 
             Assert.Equal(1, LaufTalmeFen(ordner, "MyCSharpInternetFileTransfer.PostDataAndGetFileEx", "-KomplUrl", url, "-verb", "PUT").Rc);
+        }
+
+        [Fact]
+        public void LDAP_sucht_im_Verzeichnis()
+        {
+            int port = FreierPort();
+            var psi = new ProcessStartInfo("bash");
+            foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "ldap", "start.sh"), ordner, port.ToString() })
+                psi.ArgumentList.Add(a);
+            using (var p = Process.Start(psi))
+                p.WaitForExit();
+            WarteAufPort(port);
+            try
+            {
+                var r = LaufTalmeFen(ordner, "LDAP", "-server", "127.0.0.1", "-port", port.ToString(), "-ssl", "0", "-dc", "dc=example,dc=com", "-suchstring", "(uid=user45)");
+                Assert.Equal(0, r.Rc);
+                Assert.StartsWith("DN: uid=user45,dc=example,dc=com", r.Aus);
+                Assert.Contains("\tmail: max@example.com", r.Aus);
+            }
+            finally
+            {
+                Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(ordner, "slapd.pid")))).Kill();
+            }
         }
 
         [Fact]

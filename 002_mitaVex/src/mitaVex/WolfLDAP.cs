@@ -27,7 +27,7 @@ namespace mitaVex
 
         private static int DoLdap(LdapParam par)
         {
-            var con = new LdapConnection(par.server + ":" + par.port);
+            using var con = new LdapConnection(par.server + ":" + par.port);
             con.SessionOptions.ProtocolVersion = 3;                 //Setting LDAPv3
 
             if (par.ssl == "1" & par.ZertfileWin != "")
@@ -35,7 +35,6 @@ namespace mitaVex
                 con.ClientCertificates.Add(new X509Certificate2(par.ZertfileWin, par.ZertPasswort));
             }
             con.SessionOptions.SecureSocketLayer = (par.ssl == "1");
-            con.SessionOptions.VerifyServerCertificate += new VerifyServerCertificateCallback((c, d) => true);
             con.AuthType = AuthType.Anonymous;
 
             con.Timeout = new TimeSpan(0, 0, 16);
