@@ -16,8 +16,8 @@ namespace mitaVex
         {
             GetMailHeadersParam par = new GetMailHeadersParam();
             Tools.CommandLineToObject<GetMailHeadersParam>(args, par);
-            var logInFile = new StreamReader(par.FilenameListFileWin, System.Text.Encoding.GetEncoding(1252));
-            var logOutFile = new StreamWriter(par.AusgabeListFileWin, false, System.Text.Encoding.GetEncoding(1252));
+            using var logInFile = new StreamReader(par.FilenameListFileWin, System.Text.Encoding.GetEncoding(1252));
+            using var logOutFile = new StreamWriter(par.AusgabeListFileWin, false, System.Text.Encoding.GetEncoding(1252));
             string s;
 
             while( (s=logInFile.ReadLine()) != null)
