@@ -119,8 +119,6 @@ namespace easyTIInterface
             ai.Put("CreationTime", x.Data.CreationTime.ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"));
             ai.Put("UpdateTime", x.Data.UpdateTime.ToLocalTime().ToString("MM/dd/yyyy HH:mm:ss"));
             ai.Put("Filename", x.Data.Filename);
-                if (x.Data.Tags != null)
-                    throw new Exception("HansExc");
                 ai.Put("DocType", x.Data.DocType.ToString());
                 ai.Put("DocState", x.Data.DocState.ToString());
             ai.Put("äöüßÄÖÜ€", "äöüßÄÖÜ");
@@ -151,7 +149,7 @@ namespace easyTIInterface
         static void ausgebenPdf(string easytiDocumentUUID, string filename)
         {
             var capi = new DocumentAPIUseDocumentApi();
-            var x = capi.GetDocumentAsPdf(easytiDocumentUUID);
+            using var x = capi.GetDocumentAsPdf(easytiDocumentUUID);
             // FileMode.Create overwrites an existing file.
             using (FileStream fs =  new FileStream(filename, FileMode.Create))
             {

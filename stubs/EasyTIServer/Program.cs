@@ -223,6 +223,7 @@ namespace EasyTIServer
                     EasytiDocumentUUID = Guid.NewGuid().ToString(),
                     DocType = datei.ContentType,
                     DocState = "APPROVED",
+                    Tags = new List<string>(),
                     Filename = datei.FileName,
                     CreationTime = erstellt == null ? DateTime.UtcNow
                         : DateTime.Parse(erstellt, CultureInfo.InvariantCulture, DateTimeStyles.AdjustToUniversal | DateTimeStyles.AssumeUniversal),
