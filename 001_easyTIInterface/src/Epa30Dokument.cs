@@ -117,7 +117,7 @@ namespace easyTIInterface
             // becomes the Bearer header below.
             string loginToken = etiTools.InitAndLogin(StdPar.easyTIBasisUrl, StdPar.easyTIUser, StdPar.easyTIPasswort);
              
-            var form = new MultipartFormDataContent();
+            using var form = new MultipartFormDataContent();
 
             // The part names documentsMetadata, submissionSetMetadata and documents are the form
             // field names the endpoint receives. Both metadata parts are JSON text.
@@ -126,7 +126,7 @@ namespace easyTIInterface
 
             // FileMode.Open throws if the file does not exist, and at this point login has already
             // happened.
-            var fileContent = new FileStream(par.DateinameWin, FileMode.Open);
+            using var fileContent = new FileStream(par.DateinameWin, FileMode.Open, FileAccess.Read);
             var streamContent = new StreamContent(fileContent);
 
             streamContent.Headers.ContentType = MediaTypeFromName(par.DateinameWin);
@@ -136,7 +136,7 @@ namespace easyTIInterface
             form.Add(streamContent, "documents", uri(par.DateinameWin));
 
             // submit the form to the server
-            var client = new HttpClient
+            using var client = new HttpClient
             {
                 Timeout = new TimeSpan(0, 2, 0)
             };

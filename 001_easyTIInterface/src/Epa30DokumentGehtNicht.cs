@@ -30,7 +30,8 @@ namespace easyTIInterface
 
             // One stream and one metadata entry are added, so the two lists have the same length.
             List<System.IO.Stream> documents = new();
-            documents.Add(new System.IO.FileStream(@"C:\Users\Anwender\Desktop\pdf\TestPDF_A-2Ehex.pdf", FileMode.Open));
+            using var pdf = new System.IO.FileStream(@"C:\Users\Anwender\Desktop\pdf\TestPDF_A-2Ehex.pdf", FileMode.Open, FileAccess.Read);
+            documents.Add(pdf);
 
 
             List<EpaDocumentCreateV1> documentsMetadata = new();
