@@ -51,6 +51,28 @@ namespace Praxis.Tests
             return Process.Start(psi);
         }
 
+        /// <summary>
+        /// Führt ein Startskript aus dem Testordner (mail/start.sh, ldap/start.sh) mit bash aus und wartet auf sein Ende.
+        /// </summary>
+        public static void Skript(string skript, params string[] args)
+        {
+            var psi = new ProcessStartInfo("bash");
+            psi.ArgumentList.Add(Path.Combine(AppContext.BaseDirectory, skript));
+            foreach (var a in args)
+                psi.ArgumentList.Add(a);
+            using var p = Process.Start(psi);
+            p.WaitForExit();
+        }
+
+        /// <summary>
+        /// Beendet die Prozesse, deren Nummern in der Datei stehen.
+        /// </summary>
+        public static void Beende(string pidDatei)
+        {
+            foreach (var pid in File.ReadAllText(pidDatei).Split(' ', StringSplitOptions.RemoveEmptyEntries))
+                Process.GetProcessById(int.Parse(pid)).Kill();
+        }
+
         public static string NeuerOrdner()
         {
             string o = Path.Combine(Path.GetTempPath(), "praxis-test-" + Guid.NewGuid().ToString("N"));

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using MimeKit;
@@ -19,11 +18,7 @@ namespace Praxis.Tests
 
         public PostServer()
         {
-            var psi = new ProcessStartInfo("bash");
-            foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "mail", "start.sh"), Ordner, Smtp, Pop3, "praxis", "geheim" })
-                psi.ArgumentList.Add(a);
-            using (var p = Process.Start(psi))
-                p.WaitForExit();
+            Skript("mail/start.sh", Ordner, Smtp, Pop3, "praxis", "geheim");
             WarteAufPort(int.Parse(Smtp));
             WarteAufPort(int.Parse(Pop3));
         }
@@ -38,8 +33,7 @@ namespace Praxis.Tests
 
         public void Dispose()
         {
-            foreach (var pid in File.ReadAllText(Path.Combine(Ordner, "pids")).Split(' ', StringSplitOptions.RemoveEmptyEntries))
-                Process.GetProcessById(int.Parse(pid)).Kill();
+            Beende(Path.Combine(Ordner, "pids"));
         }
     }
 

@@ -1,5 +1,4 @@
 using System;
-using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Net;
@@ -178,11 +177,7 @@ namespace Praxis.Tests
         public void LDAP_sucht_im_Verzeichnis()
         {
             int port = FreierPort();
-            var psi = new ProcessStartInfo("bash");
-            foreach (var a in new[] { Path.Combine(AppContext.BaseDirectory, "ldap", "start.sh"), ordner, port.ToString() })
-                psi.ArgumentList.Add(a);
-            using (var p = Process.Start(psi))
-                p.WaitForExit();
+            Skript("ldap/start.sh", ordner, port.ToString());
             WarteAufPort(port);
             try
             {
@@ -193,7 +188,7 @@ namespace Praxis.Tests
             }
             finally
             {
-                Process.GetProcessById(int.Parse(File.ReadAllText(Path.Combine(ordner, "slapd.pid")))).Kill();
+                Beende(Path.Combine(ordner, "slapd.pid"));
             }
         }
 
