@@ -45,4 +45,6 @@ service pop3-login {
 CONF
 /usr/sbin/dovecot -c "$dir/dovecot.conf"
 setpriv --reuid=talmefenpost --regid=talmefenpost --clear-groups /usr/bin/python3 "$dir/smtpd.py" "$smtp" "$dir/Maildir" "$user" "$pass" > "$dir/smtpd.log" 2>&1 &
+# dovecot writes its pid file only after it has gone to the background
+for i in $(seq 100); do [ -s "$dir/run/master.pid" ] && break; sleep 0.1; done
 echo "$! $(cat "$dir/run/master.pid")" > "$dir/pids"
