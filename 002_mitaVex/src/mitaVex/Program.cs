@@ -29,13 +29,13 @@ namespace mitaVex
                     case "SendEmlWithSmtp":
                         return SmtpSendEmlFile.SendEmlWithSmtp(args);
                     case "GetMailText":
-                        return LanneDorAnalyze.GetMailText(args);
+                        return MailAnalyze.GetMailText(args);
                     case "GetMailHeaders":
-                        return LanneDorHeaders.GetMailHeaders(args);
+                        return MailHeaders.GetMailHeaders(args);
                     case "GetMailAnhangListe":
-                        return LanneDorAnhaenge.GetMailAnhangListe(args);
+                        return MailAnhaenge.GetMailAnhangListe(args);
                     case "SpeichereMailAnhang":
-                        return LanneDorAnhaenge.SpeichereMailAnhang(args);
+                        return MailAnhaenge.SpeichereMailAnhang(args);
                     case "AnzahlPOP3Mails":
                         return WolfPop3.AnzahlPOP3Mails(args);
                     case "POP3MailsAbholen":

@@ -28,7 +28,7 @@ namespace mitaVex
             using (var smtpClient = new DSNSmtpClient(false))
             {
                 smtpClient.CheckCertificateRevocation = false;
-                smtpClient.Connect(par.SMTPServer, int.Parse(par.SMTPPort), LanneDorKitTools.SecureSocketOption(par.EnableSsl));
+                smtpClient.Connect(par.SMTPServer, int.Parse(par.SMTPPort), MailKitTools.SecureSocketOption(par.EnableSsl));
                 smtpClient.Authenticate(par.Kontoname, par.Passwort);
                 smtpClient.Send(message);
                 smtpClient.Disconnect(true);

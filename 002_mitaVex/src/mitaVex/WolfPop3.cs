@@ -32,7 +32,7 @@ namespace mitaVex
                 client.CheckCertificateRevocation = false;
                 client.ServerCertificateValidationCallback = (s, c, h, e) => e == SslPolicyErrors.None;
 
-                client.Connect(par.POP3Server, int.Parse(par.POP3Port), LanneDorKitTools.SecureSocketOption(par.EnableSsl));
+                client.Connect(par.POP3Server, int.Parse(par.POP3Port), MailKitTools.SecureSocketOption(par.EnableSsl));
 
                 client.Authenticate(par.Kontoname, par.Passwort);
 
@@ -68,7 +68,7 @@ namespace mitaVex
                 client.Timeout = 720000;
                 client.CheckCertificateRevocation = false;
                 client.ServerCertificateValidationCallback = (s, c, h, e) => e == SslPolicyErrors.None;
-                client.Connect(parpop3.POP3Server, int.Parse(parpop3.POP3Port), LanneDorKitTools.SecureSocketOption(parpop3.EnableSsl));
+                client.Connect(parpop3.POP3Server, int.Parse(parpop3.POP3Port), MailKitTools.SecureSocketOption(parpop3.EnableSsl));
                 client.Authenticate(parpop3.Kontoname, parpop3.Passwort);
 
                 // get all messages

@@ -118,7 +118,7 @@ namespace mitaVex
                 client.Timeout = 360000;
                 client.CheckCertificateRevocation = false;
                 client.ServerCertificateValidationCallback = (s, c, h, e) => e == SslPolicyErrors.None;
-                client.Connect(p.SMTPServer, int.Parse(p.SMTPPort), LanneDorKitTools.SecureSocketOption(p.EnableSsl));
+                client.Connect(p.SMTPServer, int.Parse(p.SMTPPort), MailKitTools.SecureSocketOption(p.EnableSsl));
 
                 client.Authenticate(p.Kontoname, p.Passwort);
 

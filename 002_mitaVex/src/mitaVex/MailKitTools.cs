@@ -3,7 +3,7 @@ using MailKit.Security;
 
 namespace mitaVex
 {
-    class LanneDorKitTools
+    class MailKitTools
     {
 
         public static SecureSocketOptions SecureSocketOption(string enableSsl)

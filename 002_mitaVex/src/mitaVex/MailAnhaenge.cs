@@ -3,7 +3,7 @@ using System.IO;
 
 namespace mitaVex
 {
-    class LanneDorAnhaenge
+    class MailAnhaenge
     {
 
         private class GetMailAnhangListeParam

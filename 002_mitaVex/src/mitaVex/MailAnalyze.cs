@@ -5,7 +5,7 @@ using System.Text;
 
 namespace mitaVex
 {
-    class LanneDorAnalyze
+    class MailAnalyze
     {
         public class MailAnalyzeParam
         {

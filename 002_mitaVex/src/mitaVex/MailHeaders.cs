@@ -3,7 +3,7 @@ using System.IO;
 
 namespace mitaVex
 {
-    class LanneDorHeaders
+    class MailHeaders
     {
         public class GetMailHeadersParam
         {
