@@ -13,7 +13,7 @@ namespace easyTIInterface
         internal static int ErmittleHerausgeber(string[] args)
         {
             var par = Tools.ParamObjectFromCommandLine<ParErmittleHerausgeber>(args);
-            X509Certificate2? x509 = new X509Certificate2(par.exefileWin);
+            X509Certificate2 x509 = new X509Certificate2(par.exefileWin);
             // Passing false selects the subject's name, not the issuer's.
             var x = x509.GetNameInfo(X509NameType.SimpleName, false);
 

@@ -13,7 +13,7 @@ namespace easyTIInterface
         internal static int ClientZertifikatGueltigkeit(string[] args)
         {
             var par = Tools.ParamObjectFromCommandLine<ParClientZertifikatGueltigkeit>(args);
-            X509Certificate2? zert = new X509Certificate2(par.ZertFile, par.ZertPassw);
+            X509Certificate2 zert = new X509Certificate2(par.ZertFile, par.ZertPassw);
             // The custom format gives a two-digit day and month and a four-digit year, separated
             // by literal dots, whatever the current culture.
             Console.WriteLine(zert.NotAfter.ToString("dd.MM.yyyy"));

@@ -75,8 +75,6 @@ namespace easyTIInterface
             var docapi = new PatientAPIDocumentsApi();
             string demoPatientUuid = // Das ist Patient 1
                 "2477717e-be94-4f7c-82ea-abec182ff908";
-            string op_bericht_uuid = // Das ist der Dokument-Uuid
-                "e8050176-7c61-48d6-a7eb-a678ab190a80";
 
             var alleDocuments = docapi.GetPatientDocuments(demoPatientUuid);
             foreach (var doc in alleDocuments.Data)
@@ -131,7 +129,7 @@ namespace easyTIInterface
             try
             {
                 var capi = new DocumentAPIUseDocumentApi();
-                var x = capi.GetDocumentAsHtml(easytiDocumentUUID);
+                capi.GetDocumentAsHtml(easytiDocumentUUID);
             }
             catch (Exception ex)
             {

@@ -55,7 +55,7 @@ namespace easyTIInterface
                 automatischeinlesen
             );
             var cpi = new Org.OpenAPITools.Api.CardSettingsAPIApi();
-            var x = cpi.UpdateCardSettings(cr);
+            cpi.UpdateCardSettings(cr);
         }
 
         private static void SetzeKlassifikation()
@@ -64,7 +64,7 @@ namespace easyTIInterface
                 Org.OpenAPITools.Model.ValueSetView.LIEiNZ
                 );
             var pai = new EPASettingsAPIApi();
-            var v = pai.UpdateValueSetViewSetting(cp);
+            pai.UpdateValueSetViewSetting(cp);
         }
 
         private static void SetzePraxisdaten(string ZAVorname, string ZANachname, string ZATitel, string ZAPraxisname)
@@ -84,12 +84,11 @@ namespace easyTIInterface
                                                                           //2.16.840.1.113883.3.1937.777.24.5.3_9.33
             var cp = new Org.OpenAPITools.Model.ProfileSetting(ad, ai, FT, PT);
             var pai = new ProfileAPIApi();
-            var x = pai.UpdateProfileSetting(cp);
+            pai.UpdateProfileSetting(cp);
         }
 
         private static void SetzeConnectorIP(string KonnektorIPOderName, bool tls)
         {
-            var cpi = new ConnectorSettingsAPIApi();
             var cs = new ConnectorSetting(KonnektorIPOderName, tls);
             var c = new ConnectorSettingsAPIApi();
             var cc = c.UpdateConnectorSetting(cs);
@@ -101,7 +100,7 @@ namespace easyTIInterface
             var ctx = new Context(mandantID, clientID, workplaceID, true);
             var ctxList = new List<Context>() { ctx };
             var cpi = new ContextSettingsAPIApi();
-            var cs = cpi.CreateContexts(ctxList);
+            cpi.CreateContexts(ctxList);
         }
 
         private static void SetzeP12Datei(string p12Datei, string p12Passwort)
@@ -117,7 +116,6 @@ namespace easyTIInterface
                 try
                 {
                     var cpi = new ClientsystemSettingsAPIApi();
-                    RestResponseClientsystemSetting x =
                     cpi.UpdateClientsystemSettingWithJson(ks);
                 }
                 catch (Exception ex2)
@@ -152,8 +150,7 @@ namespace easyTIInterface
                 ConnectorCertificate ks = new ConnectorCertificate(filename, v);
 
                 ConnectorSettingsAPIApi cpi = new ConnectorSettingsAPIApi();
-                var x =
-                    cpi.UpdateConnectorCertificateJson(ks);
+                cpi.UpdateConnectorCertificateJson(ks);
             }
             else
             {
@@ -168,7 +165,7 @@ namespace easyTIInterface
                 var u = new Org.OpenAPITools.Model.User("ErgoAdmin",
                         Tools.JedesZweitesZeichen("PLACEHOLDER_PASSWORD"));
                 var upi = new UserAPIApi();
-                var rst = upi.CreateUser(u);
+                upi.CreateUser(u);
             }
             catch (Exception ex)
             {

@@ -58,11 +58,11 @@ namespace easyTIInterface
                     )
                 {
                     var uuid = einer_in_easyTI.Uuid;
-                    var x = pai.UpdateLeistungserbringer(uuid, einzusetzen);
+                    pai.UpdateLeistungserbringer(uuid, einzusetzen);
                     return 0;
                 }
             }
-                var x2 = pai.CreateLeistungserbringer(einzusetzen);
+                pai.CreateLeistungserbringer(einzusetzen);
                 return 0;
         }
     

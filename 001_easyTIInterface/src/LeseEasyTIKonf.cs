@@ -38,7 +38,7 @@ namespace easyTIInterface
         {
             ClientsystemSettingsAPIApi apiInstance = new ClientsystemSettingsAPIApi();
 
-            RestResponseClientsystemKeystore result = apiInstance.GetClientsystemSettingAsJson();
+            apiInstance.GetClientsystemSettingAsJson();
         }
 
         /// <summary>

@@ -33,7 +33,7 @@ namespace easyTIInterface
             }
 
 
-            var neu = api.CreateOrganisation(org);
+            api.CreateOrganisation(org);
             return 0;
         }
         private class Param

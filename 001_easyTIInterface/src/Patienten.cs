@@ -51,7 +51,7 @@ namespace easyTIInterface
             string puuid = SuchePatientNachVersNummer(par.PVersNummer);
             if (puuid != "")
             {
-                var p2 = api.UpdatePatient(puuid, p);
+                api.UpdatePatient(puuid, p);
                 Console.WriteLine(puuid);
                 return 0;
             }

@@ -23,8 +23,7 @@ namespace easyTIInterface
                 // The username must match exactly and case-sensitively; with no match an exception
                 // is thrown, caught below, and the result is exit code 1.
                 var uu = GetUUIDofUser(p2.easyTIUser);
-                var pp = p.neuesPasswort;
-                var x = api.ChangePasswordOfCurrentUser(uu, cp, null);
+                api.ChangePasswordOfCurrentUser(uu, cp, null);
 
                 return 0;
             }

@@ -23,7 +23,6 @@ namespace mitaVex
                 {
                     //if message part (attached .eml files)
                     var name = n.ContentDisposition?.FileName;
-                    var rfc822 = (MessagePart)n;
                     if (string.IsNullOrEmpty(name))
                         name = "unbenannte-message.eml";
                     i++;

@@ -43,10 +43,8 @@ namespace mitaVex
             try
             {
                 var hl = MimeKit.HeaderList.Load(emlFilename);
-                string datafn = System.IO.Path.GetFileName(emlFilename);
                 string subj = Tools.EntfStrich(hl["sUbject"],0);
                 string from = Tools.EntfStrich(hl["from"],0);
-                string date = Tools.EntfStrich(hl["date"],0);
                 string date2 = DatumUmformatieren(hl["date"]);
                 string to = Tools.EntfStrich(hl["to"], 0);
                 string kimdienst = Tools.EntfStrich(hl["X-KIM-Dienstkennung"], 0);

@@ -18,9 +18,7 @@ namespace mitaVex
         {
             var par = new LdapParam();
             Tools.CommandLineToObject(args, par);
-            int ret = DoLdap(par);
-
-            return ret;
+            return DoLdap(par);
         }
 
 

@@ -8,8 +8,7 @@ namespace mitaVex
     {
         public static Encoding Windows1252()
         {
-            Encoding windows1252 = Encoding.GetEncoding(1252);
-            return windows1252;
+            return Encoding.GetEncoding(1252);
         }
         private static void FileTest()
         {
