@@ -97,7 +97,7 @@ namespace mitaVex
             {
 
                 byte[] utf8Bytes = Encoding.UTF8.GetBytes(htmlBody);
-                ua = Encoding.GetEncoding(28591).GetString(utf8Bytes);
+                ua = Encoding.Latin1.GetString(utf8Bytes);
 
             }
             return ua;
