@@ -90,12 +90,12 @@ namespace mitaVex
 
                     while ((read = derOut.ReadObject()) != null)
                     {
-                        var nochmal = Asn1Sequence.GetInstance(read);
-                        nochmal = Asn1Sequence.GetInstance(nochmal[nochmal.Count - 1]); //das letzte element der Top-Level-Sequenz ist die Telematik-ID-Sequenz
-                        nochmal = Asn1Sequence.GetInstance(nochmal[0]);                 //die Telematik-ID-Sequenz ist eine Sequenz mit der Sequenz als einzigem Element
-                        nochmal = Asn1Sequence.GetInstance(nochmal[0]);                 //admissions ist eine  Sequenz mit der Information als einzigem Element
-                        nochmal = Asn1Sequence.GetInstance(nochmal[0]);                 //das einzige Element der Admissions-Sequenz ist die Information-Sequenz
-                        Ausgabe.Write("" + nochmal[2]);                                 //Element 0 ist der Name(?), 1 sowas wie institutionId(?), 2 ist schließlich die Telematik-ID, 3 eine rpId(?)
+                        var seq = Asn1Sequence.GetInstance(read);
+                        seq = Asn1Sequence.GetInstance(seq[seq.Count - 1]); //das letzte element der Top-Level-Sequenz ist die Telematik-ID-Sequenz
+                        seq = Asn1Sequence.GetInstance(seq[0]);             //die Telematik-ID-Sequenz ist eine Sequenz mit der Sequenz als einzigem Element
+                        seq = Asn1Sequence.GetInstance(seq[0]);             //admissions ist eine  Sequenz mit der Information als einzigem Element
+                        seq = Asn1Sequence.GetInstance(seq[0]);             //das einzige Element der Admissions-Sequenz ist die Information-Sequenz
+                        Ausgabe.Write("" + seq[2]);                         //Element 0 ist der Name(?), 1 sowas wie institutionId(?), 2 ist schließlich die Telematik-ID, 3 eine rpId(?)
                         return 0;
                     }
                 }
