@@ -1,7 +1,7 @@
 /*
  * Does the part of the Windows program that loads TalmeFen's COM classes by ProgId (there is no COM
  * here): creates each class and calls it with the command line given to this example.
- * Aufruf: dotnet run --project 002_mitaVex/example -- "GetMailText -FilenameWin mail.eml -BodyTypeToGet Subject"
+ * Aufruf: dotnet run --project mitaVex/example -- "GetMailText -FilenameWin mail.eml -BodyTypeToGet Subject"
  */
 using System;
 
