@@ -111,11 +111,11 @@ namespace mitaVex
             }
 
             string sub = htmlBody.Substring(0, Math.Min(htmlBody.Length, 500));
-            return r(sub, "charset=utf-8") || r(sub, "charset=\"utf-8\"");
+            return ContainsIgnoreCase(sub, "charset=utf-8") || ContainsIgnoreCase(sub, "charset=\"utf-8\"");
 
         }
 
-        internal static bool r(string s, string sub)
+        internal static bool ContainsIgnoreCase(string s, string sub)
         {
             return s.IndexOf(sub, StringComparison.OrdinalIgnoreCase) >= 0;
         }
