@@ -45,10 +45,10 @@ namespace mitaVex
                 var hl = MimeKit.HeaderList.Load(emlFilename);
                 string subj = Tools.EntfStrich(hl["sUbject"],0);
                 string from = Tools.EntfStrich(hl["from"],0);
-                string date2 = DatumUmformatieren(hl["date"]);
+                string date = DatumUmformatieren(hl["date"]);
                 string to = Tools.EntfStrich(hl["to"], 0);
                 string kimdienst = Tools.EntfStrich(hl["X-KIM-Dienstkennung"], 0);
-                return Tools.cc(System.IO.Path.GetFileName(emlFilename), subj, date2, from, to, kimdienst);
+                return Tools.cc(System.IO.Path.GetFileName(emlFilename), subj, date, from, to, kimdienst);
             }
             catch (Exception e)
             {
